@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace pelnoto
+{
+    public interface IScreen
+    {
+        Task<byte[]> CaptureScreenAsync();
+    }
+}
