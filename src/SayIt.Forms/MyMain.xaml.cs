@@ -36,10 +36,12 @@ namespace pelnoto
 
 				try {
 					WebClient client = new WebClient();
-					string result = client.DownloadString("https://ssytechnologiesdiag.blob.core.windows.net/pelnoto/customers.csv");
+					string result = client.DownloadString(App.customersUrl);
 					string[] lines = result.Split ('\n');
 					string customerId = (etry_CustomerID.Text ?? "").Trim ();
 					foreach (string line in lines) {
+						if (string.IsNullOrWhiteSpace (line))
+							continue;
 						String[] words = line.Split (',');
 						string cc = words[0];
 						string cn =  words[1];;

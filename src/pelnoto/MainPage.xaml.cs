@@ -58,7 +58,7 @@ namespace pelnoto
             try
             {
                 WebClient wc = new WebClient();
-                var content = wc.DownloadString(new Uri("https://storage.example/pelnoto/SKU.csv"));
+                var content = wc.DownloadString(new Uri(App.skuUrl));
                 var records = content.Split('\n');
                 foreach (var r in records){
                     if (string.IsNullOrWhiteSpace(r))

@@ -58,7 +58,7 @@ namespace pelnoto
                 {
                     byte[] reducedImage = await DependencyService.Get<IScreen>().CaptureScreenAsync();
                   
-                    CloudStorageAccount storageAccount = CloudStorageAccount.Parse("DefaultEndpointsProtocol=https;AccountName=exampleaccount;AccountKey=<storage-account-key>;EndpointSuffix=core.windows.net");
+                    CloudStorageAccount storageAccount = CloudStorageAccount.Parse(App.storageConnection);
                     var blobClient = storageAccount.CreateCloudBlobClient();
                     var container = blobClient.GetContainerReference("mylaysorders");
                     await container.CreateIfNotExistsAsync();
@@ -66,12 +66,12 @@ namespace pelnoto
                     var fileBlob = container.GetBlockBlobReference("order" + name + ".jpg");
                     fileBlob.Properties.ContentType = "image/jpg";
                     await fileBlob.UploadFromByteArrayAsync(reducedImage, 0, reducedImage.Length);
-                    string url = "https://exampleaccount.blob.core.windows.net/mylaysorders/order" + name + ".jpg";
+                    string url = fileBlob.Uri.ToString();
                     payloadurl = url;
                     using (var client = new System.Net.WebClient())
                     {
                         client.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json";
-                        var d = client.UploadString("https://prod-29.southeastasia.logic.azure.com:443/workflows/<workflow-id>/triggers/manual/paths/invoke?api-version=2016-10-01&sp=%2Ftriggers%2Fmanual%2Frun&sv=1.0&sig=<signature>",
+                        var d = client.UploadString(App.workflowUrl,
                             "{\r\n  \"shopname\":" + JsonConvert.ToString(App.currentCustomer.CustomerName + "") + ",\r\n  \"shopid\":" + JsonConvert.ToString(App.currentCustomer.CustomerCode + " ") + ",\r\n  \"orderlink\" :" + JsonConvert.ToString(url + " ") + ",\r\n  \"dated\":" + JsonConvert.ToString(DateTime.Now.ToString()) + "\r\n}");
                     }
 
