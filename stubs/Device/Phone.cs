@@ -59,7 +59,7 @@ public class Phone : SynchronizationContext, IScreen
             else if (element is Entry entry)
                 screen.AppendLine($"{name}: [{entry.Text}]");
             else if (element is Picker picker)
-                screen.AppendLine($"{name}: {picker.Title} <{picker.SelectedItem}> {string.Join(" | ", picker.Items)}");
+                screen.AppendLine($"{name}: {picker.Title} <{picker.SelectedItem}> {string.Join(", ", picker.Items)}");
             else if (element is Button button)
                 screen.AppendLine($"({button.Text})");
             else if (element is ListView list && list.ItemsSource != null)
