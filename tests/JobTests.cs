@@ -87,7 +87,8 @@ public class JobTests
         Register("1001");
         AddItem("Lays Classic 30g", "");
         AddItem("", "2");
-        Assert.Equal(new[] { "Quantity Missing!", "Select SKU!" }, alerts);
+        AddItem("Lays Classic 30g", "1.5");
+        Assert.Equal(new[] { "Quantity Missing!", "Select SKU!", "Quantity Missing!" }, alerts);
 
         AddItem("Lays Classic 30g", "2");
         AddItem("Kurkure Chutney 40g", "3");

@@ -109,7 +109,7 @@ namespace pelnoto
         
         void AddItemHandler(object sender, EventArgs e ){
 
-            if (string.IsNullOrEmpty(entry_qty.Text))
+            if (string.IsNullOrEmpty(entry_qty.Text) || !int.TryParse(entry_qty.Text, out _))
             {
                 DisplayAlert("Quantity Missing!", "Please Enter Quantity", "OK");
                 return;
