@@ -146,8 +146,10 @@ public class JobTests
         App.workflowUrl = Unreachable;
         Phone.Do("tap Save and Send Order");
         App.workflowUrl = url;
-        Assert.Equal(new[] { "Order Failed!" }, alerts);
         Assert.Null(opened);
+        Phone.Do("tap Save and Send Order");
+        Assert.Equal(new[] { "Order Failed!", "Ordered!" }, alerts);
+        Assert.NotNull(opened);
     }
 
     void ConfirmAnOrder()

@@ -81,6 +81,7 @@ namespace pelnoto
                 catch (Exception)
                 {
                     pass = false;
+                    App.orderSent = false;
                     await DisplayAlert("Order Failed!", "Please Check Your Internet Connection", "OK");
                 }
                 if (pass==true)
