@@ -28,7 +28,7 @@ namespace pelnoto
 			}
 		}
 
-		bool ParseSKU() {
+		bool ParseCustomers() {
 
 				activity.IsEnabled = true;
 				activity.IsRunning = true;
@@ -74,7 +74,7 @@ namespace pelnoto
 
 		void Handle_Clicked(object sender, System.EventArgs e)
 		{
-			if (ParseSKU () == true) {
+			if (ParseCustomers () == true) {
 				Navigation.PushAsync (new MainPage ());
 				activity.IsEnabled = false;
 				activity.IsRunning = false;
