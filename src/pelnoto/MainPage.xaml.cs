@@ -66,8 +66,7 @@ namespace pelnoto
                     var item = r.Split(',');
                     var SKU = item[0];
                     var Price = double.Parse(item[1]);
-                    var x = item[2].Substring(0, item[2].Length - 1);
-                    var Weight = double.Parse(x);
+                    var Weight = double.Parse(item[2].Substring(0, item[2].Length - 1));
                     
                     SKUL SKUItem = new SKUL { Price = Price, SKU = SKU, Weight = Weight };
                     obs_SKUs.Add(SKUItem);
