@@ -121,7 +121,7 @@ namespace pelnoto
             }
       
             RootObject SKU = null;
-            bool map = false;
+            bool skuOfTheDay = false;
    
             foreach (var _SKU in obs_SKUs)
             {
@@ -129,9 +129,9 @@ namespace pelnoto
                 {
                     if ((_SKU.SKU.Trim()).Equals((App.currentCustomer.SKUOfTheDay).Trim())) 
                     {
-                        map = true;
+                        skuOfTheDay = true;
                     }
-                    if (map)
+                    if (skuOfTheDay)
                     {
                         SKU = new RootObject { SKU = _SKU.SKU, Price = _SKU.Price, Scheme = App.currentCustomer.FOC, Qty = entry_qty.Text, Weight = _SKU.Weight, SchemPer = App.currentCustomer.DiscountRate.ToString() };
                     }
