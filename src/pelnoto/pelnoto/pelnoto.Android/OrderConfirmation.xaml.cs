@@ -71,7 +71,7 @@ namespace pelnoto
                     using (var client = new System.Net.WebClient())
                     {
                         client.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json";
-                        var d = client.UploadString(App.workflowUrl,
+                        client.UploadString(App.workflowUrl,
                             "{\r\n  \"shopname\":" + JsonConvert.ToString(App.currentCustomer.CustomerName + "") + ",\r\n  \"shopid\":" + JsonConvert.ToString(App.currentCustomer.CustomerCode + " ") + ",\r\n  \"orderlink\" :" + JsonConvert.ToString(url + " ") + ",\r\n  \"dated\":" + JsonConvert.ToString(DateTime.Now.ToString()) + "\r\n}");
                     }
 
