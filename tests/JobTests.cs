@@ -1,4 +1,4 @@
-// One test a job of ../shared/JOBS.md, each typed into App on the device stand-in as a user would, against
+// One test for each thing the app does, each typed into App on the device stand-in as a user would, against
 // Azurite and the order workflow stand-in that `bash run test` starts.
 using System.Collections.Generic;
 using System.Linq;
